@@ -7,8 +7,7 @@ namespace Async {
         
         [STAThread]
         static void Main(string[] args) {
-            // Async setting is important!
-            SqlConnection cn = new SqlConnection(@"server=.;integrated security=sspi;database=AdventureWorks;async=true");
+            SqlConnection cn = new SqlConnection(@"server=.;integrated security=sspi;database=AdventureWorks");
             // The waitfor delay holds the batch open about two seconds, so the polling loop below
             // has time to print dots.
             SqlCommand cmd = new SqlCommand(@"select * from person.ContactType;waitfor delay '00:00:02'", cn);
