@@ -35,7 +35,7 @@ def batch(data):
             reply += struct.pack('<IHBH5BB', 0, 1, 0xE7, 8000, 9, 4, 0xD0, 0, 0x34, len(column[0])) + utf16(column[0])
         rows = cursor.fetchall()
         for row in rows:
-            reply += b'\xd1' + b''.join(struct.pack('<H', 2 * len(str(v))) + utf16(v) for v in row)
+            reply += b'\xd1' + b''.join(struct.pack('<H', len(v)) + v for v in map(utf16, row))
         reply += done(0x11, len(rows))
     return reply + done(0)
 
