@@ -46,7 +46,8 @@ while True:
         if kind == 0x12:
             reply = struct.pack('>BHHBHHB6BB', 0, 11, 6, 1, 17, 1, 0xFF, 15, 0, 0, 0, 0, 0, 2)
         elif kind == 0x10:
-            reply = b'\xad\x1e\x00\x01\x74\x00\x00\x04\x0a' + utf16('SQL Server') + bytes(4) + done(0)
+            ack = b'\x01\x74\x00\x00\x04\x0a' + utf16('SQL Server') + bytes(4)
+            reply = b'\xad' + struct.pack('<H', len(ack)) + ack + done(0)
         else:
             reply = batch(data)
         for i in range(0, len(reply), 4088):
